@@ -151,7 +151,7 @@ public class CardManager : MonoBehaviour
 
         for (int i = 1; i <= cardTextures.Length - 1; i++)
         {
-            int random_Num = UnityEngine.Random.Range(1, randomCards.Count - 1);
+            int random_Num = UnityEngine.Random.Range(0, randomCards.Count);
             if (randomCards.Count.Equals(1))
             {
                 cardNo.Add(randomCards[0]);
@@ -206,7 +206,7 @@ public class CardManager : MonoBehaviour
         {
             for (int j = 0; j < 4; j++)
             {
-                var no = UnityEngine.Random.Range(1, cardNo.Count - 1);
+                var no = UnityEngine.Random.Range(0, cardNo.Count);
                 currentUsers[i].userCardNo.Add(cardNo[no]);
                 checkNumber_Points(cardNo[no], i);
                 cardNo.RemoveAt(no);

@@ -561,6 +561,7 @@ public class Table_Panel : MonoBehaviour
         if (!CardManager.instance.currentUsers[CardManager.instance.currentUser].isSeenCards)
         {
             CardManager.instance.throwCard_Panel.user_Panel = CardManager.instance.currentUsers[CardManager.instance.currentUser];
+            CardManager.instance.throwCard_Panel.isShowClicked = true;
             CardManager.instance.throwCard_Panel.Open();
         }
         else

@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class BackTable_Panel : MonoBehaviour
+{
+    public Button switchTableBT;
+}

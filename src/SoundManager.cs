@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class SoundManager : MonoBehaviour
+{
+    public static SoundManager instance;
+
+    public AudioSource bgSound;
+    public AudioSource coinSound;
+    public AudioSource buttonSound;
+    public AudioSource winSound;
+
+    void Awake()
+    {
+        instance = this;
+    }
+}
