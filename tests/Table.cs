@@ -56,7 +56,7 @@ static class Table
         {
             Send(7, remote, remote, User_Panel.statusClicked.IsReady);
         }
-        Loop.Tick(2.5f + remotes.Length);
+        Loop.Tick(3.5f + remotes.Length);
     }
 
     /// <summary>An event raised by a remote player, received at the next frame.</summary>
