@@ -239,6 +239,7 @@ public class PlayerCore : Photon.PunBehaviour
                 {
                     user.dObj.SetActive(user.userId == dealer);
                 }
+                manager.roomUsers.Find(user => user.userId == dealer)?.dObj.GetComponent<Animation>().Play();
                 break;
             case 12:
                 manager.round_Id = (string)data[0];
