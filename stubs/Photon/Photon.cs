@@ -17,7 +17,7 @@ namespace ExitGames.Client.Photon
             set { base[key] = value; }
         }
 
-        public void Merge(Hashtable other)
+        internal void Merge(Hashtable other)
         {
             foreach (var pair in other)
             {
