@@ -516,17 +516,17 @@ public class CardManager : MonoBehaviour
 
                 }
 
-                if (winner.Equals(currentUsers[sortPlayerPoints.Keys.ElementAt(j)]))
+                if (winner.Equals(j))
                 {
                     break;
                 }
-                else if (winner.Equals(currentUsers[sortPlayerPoints.Keys.ElementAt(i)]))
+                else if (winner.Equals(i))
                 {
                     continue;
                 }
             }
 
-            if (winner.Equals(sortPlayerPoints.Keys.ElementAt(i)))
+            if (winner.Equals(i))
             {
                 break;
             }
@@ -845,6 +845,8 @@ public class CardManager : MonoBehaviour
         bool reliableData = true;
         RaiseEventOptions raiseEvent = new RaiseEventOptions { Receivers = ReceiverGroup.All };
         PhotonNetwork.RaiseEvent(eventCode, contentData, reliableData, raiseEvent);
+        sortPlayerPoints.Clear();
+        finalPlayerPoints.Clear();
     }
 
     public void CreatePlayer()

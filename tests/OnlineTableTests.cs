@@ -99,6 +99,38 @@ public class OnlineTableTests
     }
 
     [Fact]
+    public void AShowAmongThreeEqualClassesGoesToTheHighestCard()
+    {
+        Round("r1", "r2");
+        Deal(me, 13, 22, 30, 40);
+        Deal(Seat("r1"), 1, 18, 29);
+        Deal(Seat("r2"), 12, 21, 28);
+        table.ShowClick();
+        manager.throwCard_Panel.ThrowCard(3);
+        Loop.Tick(2);
+        Assert.Equal("R1 has win the game !", table.winText.text);
+    }
+
+    [Fact]
+    public void AShowAfterATiedSideShowEndsTheRound()
+    {
+        Round("r1", "r2");
+        manager.throwCard_Panel.Open();
+        manager.throwCard_Panel.ThrowCard(3);
+        Deal(me, 5, 19, 33);
+        Deal(Seat("r1"), 2, 22, 30);
+        Deal(Seat("r2"), 18, 6, 46);
+        table.ShowClick();
+        Loop.Frame();
+        Loop.Frame();
+        Assert.Equal((User_Panel.statusClicked.Packed, 1), (me.status, PlayerCore.playerTurn));
+        Send(2, "r1", 1, 0);
+        Send(3, "r2", 2, 0);
+        Loop.Tick(2);
+        Assert.Equal("R2 has win the game !", table.winText.text);
+    }
+
+    [Fact]
     public void ASideShowPacksTheWeakerHandAndTheTurnMovesOn()
     {
         Round("r1", "r2");
