@@ -146,6 +146,11 @@ public class PlayerCore : Photon.PunBehaviour
         Table_Panel table = manager.table_Panel;
         object[] data = (object[])content;
         bool remote = senderId != PhotonNetwork.player.ID;
+        // A client that joined while a round ran knows nothing of it: it waits for its first round (event 6).
+        if (manager.currentUsers.Count == 0 && new byte[] { 1, 2, 3, 5, 8 }.Contains(eventCode))
+        {
+            return;
+        }
         switch (eventCode)
         {
             case 0:

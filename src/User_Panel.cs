@@ -144,6 +144,7 @@ public class User_Panel : MonoBehaviour
             ShowCards();
             seenCardsObj.SetActive(false);
             CardManager.instance.table_Panel.blindImage.texture = CardManager.instance.table_Panel.blindTextures[1];
+            CardManager.instance.table_Panel.bootMoneyText.text = bootAmount.ToString("#,#");
         }
     }
 
@@ -230,6 +231,10 @@ public class User_Panel : MonoBehaviour
         PhotonPlayer player = PhotonNetwork.playerList.First(p => p.UserId == userId);
         userName = player.NickName;
         Join(IsLocal() ? UserProfile.Instance.totalMoney : (int)player.CustomProperties["TotalMoney"]);
+        if (CardManager.instance.table_Panel.currentMode != Table_Panel.gameMode.Init)
+        {
+            PackPlayer();
+        }
     }
 
     public void JoinAIRoom()

@@ -74,7 +74,7 @@ public class ComputerGameTests
         Assert.Equal((3, 3, true, 100), (me.userCardNo.Count, manager.aI_Player.card_User_List.Count, me.isSeenCards, me.bootAmount));
         Assert.Equal(kept, me.threeCards[0].texture);
         Assert.False(me.seenCardsObj.activeSelf);
-        Assert.Equal("Chaal", table.blindImage.texture.name);
+        Assert.Equal(("Chaal", "100"), (table.blindImage.texture.name, table.bootMoneyText.text));
         Assert.Equal(me, manager.currentUsers[PlayerCore.playerTurn]);
     }
 

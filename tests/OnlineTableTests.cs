@@ -131,6 +131,30 @@ public class OnlineTableTests
     }
 
     [Fact]
+    public void APlayerSeatedDuringTheCountdownSitsOutThatRound()
+    {
+        Open(",r1,,,", true, "r1");
+        Loop.Tick(12);
+        Join("r2");
+        Loop.Tick(6);
+        Send(7, "r1", "r1", User_Panel.statusClicked.IsReady);
+        Loop.Tick(4.5f);
+        Assert.Equal(new[] { me, Seat("r1") }, manager.currentUsers);
+        table.PackPhotonClick();
+        Assert.Equal("R1 has win the game !", table.winText.text);
+    }
+
+    [Fact]
+    public void AClientSeatedInMidRoundWaitsForTheNextRound()
+    {
+        Open("r1,r2,,,", false, "r1", "r2");
+        Send(2, "r1", 0, 0);
+        Assert.Empty(manager.currentUsers);
+        Send(6, "r1", 10f, Table_Panel.gameMode.Start, 2);
+        Assert.True(table.newRound);
+    }
+
+    [Fact]
     public void ASideShowPacksTheWeakerHandAndTheTurnMovesOn()
     {
         Round("r1", "r2");

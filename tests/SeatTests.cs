@@ -64,7 +64,7 @@ public class SeatTests
         Assert.Equal(Program.userId + ",r1,r2,,", PhotonNetwork.room.CustomProperties["SeatingArrangement"]);
         Assert.Equal(new[] { Program.userId, "r1", "r2" }, manager.roomUsers.Select(user => user.userId));
         Assert.True(manager.user_Panels[1].gameObject.activeSelf);
-        Assert.Equal(("R2", 5000, User_Panel.statusClicked.NotReady), (manager.user_Panels[1].userNameTxt.text, manager.user_Panels[1].totalMoney, manager.user_Panels[1].status));
+        Assert.Equal(("R2", 5000, User_Panel.statusClicked.Packed), (manager.user_Panels[1].userNameTxt.text, manager.user_Panels[1].totalMoney, manager.user_Panels[1].status));
     }
 
     [Fact]
