@@ -36,7 +36,7 @@ public class TurnManager : MonoBehaviour
         {
             manager.aI_Player.Invoke("PlayTurn", 1f);
         }
-        else if (turnUser.userId == PhotonNetwork.player.UserId)
+        else if (turnUser.IsLocal())
         {
             table.userTurnAnimation.Play("TurnOpen");
             table.bootMoneyText.text = turnUser.bootAmount.ToString("#,#");
@@ -90,7 +90,7 @@ public class TurnManager : MonoBehaviour
         turnUser.timerFillAmount.fillAmount = timeLeft / CardManager.instance.table_Panel.chaalTimer;
         if (timeLeft <= 0f)
         {
-            bool local = turnUser.userId == PhotonNetwork.player.UserId;
+            bool local = turnUser.IsLocal();
             EndTurn();
             if (local)
             {

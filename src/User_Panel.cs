@@ -59,7 +59,7 @@ public class User_Panel : MonoBehaviour
     public bool isSeenCards;
     public bool isShowClicked;
 
-    bool IsLocal()
+    public bool IsLocal()
     {
         return userId == PhotonNetwork.player.UserId;
     }
