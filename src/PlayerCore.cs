@@ -147,7 +147,7 @@ public class PlayerCore : Photon.PunBehaviour
         object[] data = (object[])content;
         bool remote = senderId != PhotonNetwork.player.ID;
         // A client that joined while a round ran knows nothing of it: it waits for its first round (event 6).
-        if (manager.currentUsers.Count == 0 && new byte[] { 1, 2, 3, 5, 8 }.Contains(eventCode))
+        if (manager.currentUsers.Count == 0 && eventCode is 1 or 2 or 3 or 5 or 8)
         {
             return;
         }
