@@ -1415,7 +1415,7 @@ public class CardManager : MonoBehaviour
         form.AddField("amount", amount.ToString());
         form.AddField("action_type", action_Type.ToString());
 
-        UnityWebRequest www = UnityWebRequest.Post("http://cardgame.example/wservice/v0.2/table_action.php", form);
+        UnityWebRequest www = UnityWebRequest.Post("https://cardgame.example/wservice/v0.2/table_action.php", form);
         yield return www.SendWebRequest();
 
         if (www.isNetworkError || www.isHttpError)
@@ -1453,7 +1453,7 @@ public class CardManager : MonoBehaviour
         form.AddField("amount", amount.ToString());
         form.AddField("action_type", action_Type.ToString());
 
-        UnityWebRequest www = UnityWebRequest.Post("http://cardgame.example/wservice/v0.2/table_action.php", form);
+        UnityWebRequest www = UnityWebRequest.Post("https://cardgame.example/wservice/v0.2/table_action.php", form);
         yield return www.SendWebRequest();
 
         if (www.isNetworkError || www.isHttpError)
@@ -1496,7 +1496,7 @@ public class CardManager : MonoBehaviour
         form.AddField("amount", amount.ToString());
         form.AddField("action_type", action_Type.ToString());
 
-        UnityWebRequest www = UnityWebRequest.Post("http://cardgame.example/wservice/v0.2/table_action.php", form);
+        UnityWebRequest www = UnityWebRequest.Post("https://cardgame.example/wservice/v0.2/table_action.php", form);
         yield return www.SendWebRequest();
 
         if (www.isNetworkError || www.isHttpError)
@@ -1529,7 +1529,7 @@ public class CardManager : MonoBehaviour
         form.AddField("c_key", "YOUR_CONSUMER_KEY");
         form.AddField("c_secret", "YOUR_CONSUMER_SECRET");
 
-        UnityWebRequest www = UnityWebRequest.Post("http://cardgame.example/wservice/v0.2/generate_unique_code.php", form);
+        UnityWebRequest www = UnityWebRequest.Post("https://cardgame.example/wservice/v0.2/generate_unique_code.php", form);
         yield return www.SendWebRequest();
 
         if (www.isNetworkError || www.isHttpError)
@@ -1564,7 +1564,7 @@ public class CardManager : MonoBehaviour
         form.AddField("c_secret", "YOUR_CONSUMER_SECRET");
         form.AddField("user_id", UserProfile.Instance.loginUserID);
 
-        UnityWebRequest www = UnityWebRequest.Post("http://cardgame.example/wservice/v0.2/get_money_by_user.php", form);
+        UnityWebRequest www = UnityWebRequest.Post("https://cardgame.example/wservice/v0.2/get_money_by_user.php", form);
         yield return www.SendWebRequest();
 
         if (www.isNetworkError || www.isHttpError)
