@@ -1111,7 +1111,7 @@ public class CardManager : MonoBehaviour
             {
                 PlayerCore.instance.turnManager.ResetTurn();
             }
-            else if (table_Panel.currentMode.Equals(Table_Panel.gameMode.Running) && indexValue < PlayerCore.playerTurn)
+            else if (table_Panel.currentMode.Equals(Table_Panel.gameMode.Running) && index != -1 && index < PlayerCore.playerTurn)
             {
                 PlayerCore.playerTurn--;
             }

@@ -197,6 +197,27 @@ public class OnlineTableTests
     }
 
     [Fact]
+    public void TheTurnStaysWithItsPlayerWhenOthersLeave()
+    {
+        Open(",,r1,r3,", true, "r1", "r3");
+        Loop.Tick(12);
+        Join("r2");
+        Loop.Tick(6);
+        Send(7, "r1", "r1", User_Panel.statusClicked.IsReady);
+        Send(7, "r3", "r3", User_Panel.statusClicked.IsReady);
+        Loop.Tick(5.5f);
+        table.BlindClick();
+        Loop.Frame();
+        Send(2, "r1", 1, 0);
+        RoomServer.Leave(Remote("r2"));
+        Loop.Frame();
+        Assert.Equal(Seat("r3"), manager.currentUsers[PlayerCore.playerTurn]);
+        RoomServer.Leave(Remote("r1"));
+        Loop.Frame();
+        Assert.Equal(Seat("r3"), manager.currentUsers[PlayerCore.playerTurn]);
+    }
+
+    [Fact]
     public void TheCrownGoesToTheTopWinnerAlone()
     {
         Round("r1");
