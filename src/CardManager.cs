@@ -534,7 +534,20 @@ public class CardManager : MonoBehaviour
 
         if (!winner.Equals(-1))
         {
-            StartCoroutine("ShowWinner", sortPlayerPoints.Keys.ElementAt(winner));
+            // hands equal to the winner's share the pot with it; the others drop out
+            int winnerKey = sortPlayerPoints.Keys.ElementAt(winner);
+            foreach (int key in sortPlayerPoints.Keys.ToList())
+            {
+                if (!currentUsers[key].userPoints.SequenceEqual(currentUsers[winnerKey].userPoints))
+                {
+                    sortPlayerPoints.Remove(key);
+                }
+            }
+        }
+
+        if (sortPlayerPoints.Count.Equals(1))
+        {
+            StartCoroutine("ShowWinner", sortPlayerPoints.Keys.ElementAt(0));
         }
         else
         {

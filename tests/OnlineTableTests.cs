@@ -112,6 +112,20 @@ public class OnlineTableTests
     }
 
     [Fact]
+    public void TwoEqualBestHandsAmongThreeShareThePot()
+    {
+        Round("r1", "r2");
+        Deal(me, 12, 21, 28, 40);
+        Deal(Seat("r1"), 13, 22, 30);
+        Deal(Seat("r2"), 26, 35, 43);
+        table.ShowClick();
+        manager.throwCard_Panel.ThrowCard(3);
+        Loop.Tick(4);
+        Assert.Equal("Game is Draw", table.winText.text);
+        Assert.Equal((5000 - 50 + 112, 5000 - 50 + 112), (Seat("r1").totalMoney, Seat("r2").totalMoney));
+    }
+
+    [Fact]
     public void AShowAfterATiedSideShowEndsTheRound()
     {
         Round("r1", "r2");
