@@ -1453,6 +1453,8 @@ public class CardManager : MonoBehaviour
             }
 
         }
+
+        www.Dispose();
     }
 
     IEnumerator SendInactiveUserBootAmountAction(string userId)
@@ -1491,6 +1493,8 @@ public class CardManager : MonoBehaviour
             }
 
         }
+
+        www.Dispose();
     }
 
     public void SendWinApi(string userId)
@@ -1512,28 +1516,32 @@ public class CardManager : MonoBehaviour
         UnityWebRequest www = UnityWebRequest.Post("https://cardgame.example/wservice/v0.2/table_action.php", form);
         yield return www.SendWebRequest();
 
-        if (www.isNetworkError || www.isHttpError)
+        // The payout must reach the server: the same form is sent again until it goes through.
+        while (www.isNetworkError || www.isHttpError)
         {
             Debug.Log(www.error);
+            www.Dispose();
+            yield return new WaitForSeconds(2f);
+            www = UnityWebRequest.Post("https://cardgame.example/wservice/v0.2/table_action.php", form);
+            yield return www.SendWebRequest();
+        }
+
+        JSON_Object data = new JSON_Object(www.downloadHandler.text);
+        JSON_Object data3 = new JSON_Object(data.getString("response"));
+        var typeString = data3.getString("type");
+        var message = data3.getString("responseMsg");
+
+        if (typeString.Equals("True"))
+        { 
+            Debug.Log(message);
+
         }
         else
         {
-            JSON_Object data = new JSON_Object(www.downloadHandler.text);
-            JSON_Object data3 = new JSON_Object(data.getString("response"));
-            var typeString = data3.getString("type");
-            var message = data3.getString("responseMsg");
-
-            if (typeString.Equals("True"))
-            { 
-                Debug.Log(message);
-
-            }
-            else
-            {
-                Debug.Log(message);
-            }
-
+            Debug.Log(message);
         }
+
+        www.Dispose();
     }
 
     IEnumerator GetUniqueRoundId()
@@ -1563,6 +1571,8 @@ public class CardManager : MonoBehaviour
             RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
             PhotonNetwork.RaiseEvent(evCode, content, reliable, raiseEventOptions);
         }
+
+        www.Dispose();
     }
 
     public void GetMoney()
@@ -1603,6 +1613,8 @@ public class CardManager : MonoBehaviour
                 Debug.Log(data3.getString("responseMsg"));
             }
         }
+
+        www.Dispose();
     }
 
     #region -------- Photon Custom Property ----------------

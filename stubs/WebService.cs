@@ -9,6 +9,8 @@ public static class WebService
     public static readonly Dictionary<string, int> balances = new Dictionary<string, int>();
     public static readonly List<Dictionary<string, string>> actions = new List<Dictionary<string, string>>();
     static int codes;
+    /// <summary>While set, the service cannot be reached: every request is an HTTP error (503).</summary>
+    public static bool down;
 
     public static void OpenAccount(string userId, int balance)
     {
@@ -19,10 +21,15 @@ public static class WebService
     {
         balances.Clear();
         actions.Clear();
+        down = false;
     }
 
     public static (int status, string text) Answer(string url, Dictionary<string, string> form)
     {
+        if (down)
+        {
+            return (503, "Service Unavailable");
+        }
         string file = url.Substring(url.LastIndexOf('/') + 1);
         form.TryGetValue("user_id", out string user);
         switch (file)

@@ -124,6 +124,19 @@ public class ComputerGameTests
     }
 
     [Fact]
+    public void AWinTheServerMissedIsSentAgain()
+    {
+        Sit();
+        WebService.down = true;
+        table.PackPhotonClick();
+        Loop.Tick(3);
+        Assert.Equal(0, Posted("bot-1", "win"));
+        WebService.down = false;
+        Loop.Tick(2);
+        Assert.Equal(100, Posted("bot-1", "win"));
+    }
+
+    [Fact]
     public void ANewcomerTakesTheComputersPlaceAfterTheRound()
     {
         Sit();

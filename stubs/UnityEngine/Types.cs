@@ -310,7 +310,7 @@ namespace UnityEngine.Networking
     }
 
     /// <summary>Hands the form to the game's web service stand-in in this process.</summary>
-    public class UnityWebRequest
+    public class UnityWebRequest : System.IDisposable
     {
         public string url;
         public WWWForm form;
@@ -330,6 +330,11 @@ namespace UnityEngine.Networking
             error = isHttpError ? "HTTP/1.1 " + answer.status : null;
             downloadHandler.text = answer.text;
             return new UnityWebRequestAsyncOperation();
+        }
+
+        /// <summary>The engine frees the request's native buffers here; this one holds none.</summary>
+        public void Dispose()
+        {
         }
     }
 }
