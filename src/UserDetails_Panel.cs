@@ -11,12 +11,13 @@ public class UserDetails_Panel : MonoBehaviour
 
     public User_Panel user_Panel;
     /// <summary>
-    /// Kept across calls, so a userId with no match shows the previous figure.
+    /// The shown player's win/loss; zero when the userId has no match.
     /// </summary>
     int tempTotalMoney;
     
     public void ShowDetails()
     {
+        tempTotalMoney = 0;
         // AI games keep win/loss on roomUsers; networked games read it from each Photon player's
         // properties.
         if (CardManager.instance.aI_Player.aiPlayerMode)
@@ -62,7 +63,7 @@ public class UserDetails_Panel : MonoBehaviour
         }
 
         userNameText.text = user_Panel.userName;
-        totalMoneyText.text = "₹ " + user_Panel.totalMoney.ToString("#,#");
+        totalMoneyText.text = "₹ " + user_Panel.totalMoney.ToString("#,0");
         profilePic.texture = user_Panel.profilePic.texture;
         handsWonText.text = "Hands Won : " + user_Panel.handsWon + "/" + user_Panel.handsPlay;
     }
